@@ -66,8 +66,6 @@ public class CameraController : MonoBehaviour
     
     public void SetCamera()
     {
-        // This only ever returns the pencil-legs form or the normal form, so the offset follows
-        // the normal form's scale while the other forms are active.
         GameObject who = Player.instance.GetNowStateGameObject();
         if (who.transform.localScale.x <= -1)
         {

@@ -272,8 +272,7 @@ public class Player : MonoBehaviour
     
     public GameObject GetNowStateGameObject()
     {
-        if (playerState == 1) return pencilLegsStateObject;
-        else return normalStateObject;
+        return currentStateObject;
     }
 
     private void WritePlatform()

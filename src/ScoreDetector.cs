@@ -91,7 +91,7 @@ public class ScoreDetector : MonoBehaviour
     void Update()
     {
         // 2. 检查是否按下切换键
-        if (Input.GetKeyDown(toggleAreaKey))
+        if (Input.GetKeyDown(toggleAreaKey) && player != null && player.haveCamera)
         {
             ToggleDetectionArea();
         }

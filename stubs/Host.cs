@@ -118,7 +118,7 @@ namespace UnityEngine
         }
 
         /// <summary>The scripts' components of type T on active, not destroyed objects of the scene.</summary>
-        internal static IEnumerable<T> Live<T>()
+        internal static List<T> Live<T>()
         {
             return world.Where(o => !o.destroyed && o.activeInHierarchy).SelectMany(o => o.components.OfType<T>()).ToList();
         }
@@ -159,7 +159,7 @@ namespace UnityEngine
                 b.awoken = true;
                 Send(b, "Awake");
             }
-            o.transform.children.ToArray().ToList().ForEach(c => Wake(c.gameObject));
+            foreach (var child in o.transform.children.ToArray()) Wake(child.gameObject);
         }
 
         internal static void Destroy(GameObject o)
@@ -192,8 +192,7 @@ namespace UnityEngine
 
         private static GameObject Copy(GameObject original, Transform parent, Dictionary<Object, Object> map)
         {
-            var copy = new GameObject(parent == null ? original.name + "(Clone)" : original.name) { tag = original.tag };
-            copy.SetActive(original.activeSelf);
+            var copy = new GameObject(parent == null ? original.name + "(Clone)" : original.name) { tag = original.tag, activeSelf = original.activeSelf };
             copy.transform.parent = parent;
             copy.transform.localPosition = original.transform.localPosition;
             copy.transform.localScale = original.transform.localScale;
@@ -213,7 +212,7 @@ namespace UnityEngine
         /// </summary>
         private static void Step(float dt)
         {
-            var boxes = Live<BoxCollider2D>().ToList();
+            var boxes = Live<BoxCollider2D>();
             foreach (var body in Live<Rigidbody2D>())
             {
                 var v = body.velocity;

@@ -37,7 +37,7 @@ namespace UnityEngine
         internal bool destroyed;
         public string tag = "Untagged";
         public Transform transform { get; }
-        public bool activeSelf { get; private set; } = true;
+        public bool activeSelf { get; internal set; } = true;
 
         public GameObject(string name = "GameObject", params Type[] types)
         {
@@ -85,10 +85,9 @@ namespace UnityEngine
         public T GetComponentInChildren<T>()
         {
             var found = GetComponent<T>();
-            foreach (var child in transform.children)
+            for (int i = 0; found == null && i < transform.children.Count; i++)
             {
-                if (found != null) break;
-                found = child.gameObject.GetComponentInChildren<T>();
+                found = transform.children[i].gameObject.GetComponentInChildren<T>();
             }
             return found;
         }

@@ -213,13 +213,14 @@ namespace UnityEngine
         private static void Step(float dt)
         {
             var boxes = Live<BoxCollider2D>();
+            var bodyOf = boxes.ToDictionary(b => b, b => b.GetComponentInParent<Rigidbody2D>());
+            var solid = boxes.Where(b => !b.isTrigger).ToList();
             foreach (var body in Live<Rigidbody2D>())
             {
                 var v = body.velocity;
                 bool holdY = (body.constraints & RigidbodyConstraints2D.FreezePositionY) != 0;
                 v.y = holdY ? 0 : v.y + Gravity * body.gravityScale * dt;
-                var solid = boxes.Where(b => !b.isTrigger).ToList();
-                var mine = solid.Where(b => b.GetComponentInParent<Rigidbody2D>() == body).ToList();
+                var mine = solid.Where(b => bodyOf[b] == body).ToList();
                 var others = solid.Except(mine).ToList();
                 v.x = Move(body.transform, mine, others, new Vector3(v.x * dt, 0), v.x);
                 if (!holdY) v.y = Move(body.transform, mine, others, new Vector3(0, v.y * dt), v.y);
@@ -230,8 +231,8 @@ namespace UnityEngine
             {
                 for (int j = i + 1; j < boxes.Count; j++)
                 {
-                    var a = boxes[i].GetComponentInParent<Rigidbody2D>();
-                    var b = boxes[j].GetComponentInParent<Rigidbody2D>();
+                    var a = bodyOf[boxes[i]];
+                    var b = bodyOf[boxes[j]];
                     if ((boxes[i].isTrigger || boxes[j].isTrigger) && (a != null || b != null) && a != b && Overlap(boxes[i], boxes[j]))
                     {
                         now.Add((boxes[i], boxes[j]));

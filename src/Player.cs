@@ -53,7 +53,7 @@ public class Player : MonoBehaviour
         hp = maxHp;
         // CreateGround is looked up under the pencil form even while that form is inactive, so it
         // has to be a child of TruepencilStateObject.
-        createGround = TruepencilStateObject.GetComponentInChildren<CreateGround>();
+        createGround = TruepencilStateObject.GetComponentInChildren<CreateGround>(true);
         playerState = 0; 
         currentMoveSpeed = normalMoveSpeed;
         currentJumpForce = normalJumpForce;

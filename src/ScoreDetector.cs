@@ -53,6 +53,10 @@ public class ScoreDetector : MonoBehaviour
                 Debug.LogError("未找到Cinemachine Brain相机，请手动指定主相机！");
             }
         }
+        else
+        {
+            cinemachineBrain = mainCamera.GetComponent<Cinemachine.CinemachineBrain>();
+        }
 
         player = FindObjectOfType<Player>();
         if (player == null)
@@ -242,6 +246,8 @@ public class ScoreDetector : MonoBehaviour
         // Only the object's pivot is tested, so an object that is partly in the frame counts only
         // if its pivot is inside.
         Vector3 screenPoint = mainCamera.WorldToScreenPoint(worldPosition);
+        // A point behind the camera is not seen.
+        if (screenPoint.z < 0) return false;
         
         Vector2 screenPosition = new Vector2(screenPoint.x, screenPoint.y);
         

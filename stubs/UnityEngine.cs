@@ -81,13 +81,13 @@ namespace UnityEngine
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
 
-        /// <summary>Looks at this object and then every descendant, inactive ones too.</summary>
-        public T GetComponentInChildren<T>()
+        /// <summary>Looks at this object and then every descendant; at inactive ones only when includeInactive is set.</summary>
+        public T GetComponentInChildren<T>(bool includeInactive = false)
         {
-            var found = GetComponent<T>();
+            var found = includeInactive || activeInHierarchy ? GetComponent<T>() : default;
             for (int i = 0; found == null && i < transform.children.Count; i++)
             {
-                found = transform.children[i].gameObject.GetComponentInChildren<T>();
+                found = transform.children[i].gameObject.GetComponentInChildren<T>(includeInactive);
             }
             return found;
         }

@@ -186,8 +186,9 @@ public class GameTests
         Steps("RightArrow 10");
         Assert.Equal(x, Form.position.x);
         Assert.Equal(100, ScoreDetector.instance.detectionArea.anchoredPosition.x, 3);
-        Steps("Space", "Space");
         var flower = UnityEngine.Object.FindObjectsOfType<BonusItem>().Single(b => b.name == "Flower");
+        UnityEngine.Object.Instantiate(flower.gameObject, flower.transform.position + new Vector3(0, 0, -20), Quaternion.identity);
+        Steps("Space", "Space");
         Assert.Equal("Flower (photographed)", flower.sr.sprite.name);
         Assert.Equal("Now Score:10", ScoreDetector.instance.Score.text);
         Assert.Equal("分数: 10", UIManager.instance.scoreText.text);

@@ -55,12 +55,12 @@ public class CameraController : MonoBehaviour
     IEnumerator SceneGoBlack()
     {
         ChangeScencBlack.active = true;
-        float temp = 0;
-        while (temp < 1)
+        float alpha = 0;
+        while (alpha < 1)
         {
-            temp += 0.02f;
+            alpha += 0.02f;
             yield return new WaitForSeconds(0.01f);
-            ChangeScencBlack.GetComponent<SpriteRenderer>().color = new Color(ChangeScencBlack.GetComponent<SpriteRenderer>().color.r, ChangeScencBlack.GetComponent<SpriteRenderer>().color.g, ChangeScencBlack.GetComponent<SpriteRenderer>().color.b, temp);
+            ChangeScencBlack.GetComponent<SpriteRenderer>().color = new Color(ChangeScencBlack.GetComponent<SpriteRenderer>().color.r, ChangeScencBlack.GetComponent<SpriteRenderer>().color.g, ChangeScencBlack.GetComponent<SpriteRenderer>().color.b, alpha);
         }
     }
     

@@ -148,16 +148,16 @@ public class ScoreDetector : MonoBehaviour
         Vector2 newPos = currentPos + moveDirection * moveSpeed * Time.deltaTime;
 
         // 2. 计算移动边界（屏幕宽度/高度的比例）
-        float xLimit18 = screenSize.x * 0.27f;    // 横向：0.27 × 宽度
-        float yLimit18 = screenSize.y * 0.25f;    // 纵向：0.25 × 高度
+        float xLimit = screenSize.x * 0.27f;    // 横向：0.27 × 宽度
+        float yLimit = screenSize.y * 0.25f;    // 纵向：0.25 × 高度
         
         // 检测区域的半尺寸
         Vector2 areaHalfSize = areaSize * 0.5f;
         
         // 3. 计算UI元素能移动的边界
         // 能移动的范围是 ±边界 - 区域半尺寸
-        float uiMoveLimitX = xLimit18 - areaHalfSize.x;
-        float uiMoveLimitY = yLimit18 - areaHalfSize.y;
+        float uiMoveLimitX = xLimit - areaHalfSize.x;
+        float uiMoveLimitY = yLimit - areaHalfSize.y;
 
         // 添加20px边距
         float margin = 20f;

@@ -29,10 +29,9 @@ public class PencilProjectile : MonoBehaviour
     void Start()
     {
         startPosition = transform.position;  // 记录初始位置
-        var a = transform.localScale.x;
         // The sign of the launch direction comes from this object's x scale, which Player sets to
         // ±1 right after instantiating it.
-        GetComponent<Rigidbody2D>().velocity = new Vector2(speed * a, YSpeed);
+        GetComponent<Rigidbody2D>().velocity = new Vector2(speed * transform.localScale.x, YSpeed);
     }
 
     void FixedUpdate()

@@ -304,7 +304,8 @@ public class Player : MonoBehaviour
         {
             HaveStates[1]--;
             // The charge is spent before the jump, so the form may switch to normal first. The
-            // jump then still uses the pen-legs jump force, doubled by SuperJump: 22 × 2 = 44.
+            // last jump then uses the normal form's body and jump force, doubled by SuperJump:
+            // 20 × 2 = 40 instead of 22 × 2 = 44.
             if (HaveStates[1] <= 0) SetState(0);
             VoiceManager.instance.PlaySfx(VoiceManager.instance.penSkill);
             rb.velocity =  new Vector2(rb.velocity.x, currentJumpForce * SuperJump);

@@ -94,13 +94,13 @@ public class ScoreDetector : MonoBehaviour
     
     void Update()
     {
-        // 2. 检查是否按下切换键
+        // 检查是否按下切换键
         if (Input.GetKeyDown(toggleAreaKey) && player != null && player.haveCamera)
         {
             ToggleDetectionArea();
         }
         
-        // 3. 如果检测区域可见，处理其移动
+        // 如果检测区域可见，处理其移动
         if (isAreaVisible)
         {
             if (player != null)
@@ -113,7 +113,7 @@ public class ScoreDetector : MonoBehaviour
             HandleDetectionAreaMovement();
             
             
-            // 4. 检查是否按下检测键
+            // 检查是否按下检测键
             if (Input.GetKeyDown(detectKey))
             {
                 DetectBonusItems();
